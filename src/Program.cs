@@ -1,5 +1,4 @@
 using IXVEVO.TouchpointAnalyticsClient.Commons;
-using IXVEVO.TouchpointAnalyticsClient.Commons.Dtos;
 using IXVEVO.TouchpointAnalyticsClient.Commons.Helper;
 using IXVEVO.TouchpointAnalyticsClient.Commons.LogWrapper;
 using IXVEVO.TouchpointAnalyticsClient.Commons.Properties;
@@ -97,8 +96,8 @@ namespace TouchpointGpuInfo
                         case MethodNameEnum.GpuProvider:
                             // Both pipe clients connect in order; a failure on the first skips the
                             // second and the whole run.
-                            _graphicsHelper.Value.CreateNamedPipeClientInstance(NamedPipeClientEnum.ApplicationData).Connect();
-                            _graphicsHelper.Value.CreateNamedPipeClientInstance(NamedPipeClientEnum.Config).Connect();
+                            _graphicsHelper.Value.CreateNamedPipeClientInstance(NamedPipeClientEnum.GraphicsMonitor).Connect();
+                            _graphicsHelper.Value.CreateNamedPipeClientInstance(NamedPipeClientEnum.ThermalMonitor).Connect();
                             break;
                         // This mode does no setup of its own but still falls through to start the
                         // handler and the message loop.

@@ -1,8 +1,6 @@
-using IXVEVO.TouchpointAnalyticsClient.Commons.Dtos;
 using IXVEVO.TouchpointAnalyticsClient.Commons.LogWrapper;
 using IXVEVO.TouchpointAnalyticsClient.Commons.Properties;
 using HPGraphicsAnalytics.Common;
-using HPGraphicsAnalytics.Common.Dto;
 using HPGraphicsAnalytics.Intel;
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,7 @@ using IXVEVO.TouchpointAnalyticsClient.Commons.Interfaces;
 using IXVEVO.TouchpointAnalyticsClient.Commons.SharedMemory;
 using IXVEVO.TouchpointAnalyticsClient.Commons.TouchpointGraphicDataModel;
 using TouchpointGpuInfo.Model;
-using IXVEVO.TouchpointAnalyticsClient.Commons.TouchpointGraphicEnums;
+using static IXVEVO.TouchpointAnalyticsClient.Commons.TouchpointGraphicEnums;
 using IXVEVO.TouchpointAnalyticsClient.Commons.Model;
 using IXVEVO.TouchpointAnalyticsClient.Commons.Security;
 using IXVEVO.TouchpointAnalyticsClient.Commons.Configuration;

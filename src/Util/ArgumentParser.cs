@@ -1,4 +1,3 @@
-using IXVEVO.TouchpointAnalyticsClient.Commons.Dtos;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,9 +14,9 @@ namespace TouchpointGpuInfo.Util
 
         private static string GetBuildArgsValue(List<String> arguments, String paramKey)
         {
-            // A missing key gives IndexOf -1, so index 0 is read: the first argument is returned
-            // as the value; a key at the end yields null and then an empty string.
-            var value = arguments.ElementAtOrDefault(arguments.IndexOf(paramKey) + 1);
+            // A missing key, or a key at the end, yields null and then an empty string.
+            var index = arguments.IndexOf(paramKey);
+            var value = index < 0 ? null : arguments.ElementAtOrDefault(index + 1);
             if (!string.IsNullOrEmpty(value))
             {
                 // Quotes are stripped so "-a \"id\"" and "-a id" give the same value.

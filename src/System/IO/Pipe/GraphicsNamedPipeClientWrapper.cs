@@ -9,7 +9,7 @@ namespace TouchpointGpuInfo.System.IO.Pipe
     /// <summary>
     /// Graphics Named Pipe Client Wrapper
     /// </summary>
-    internal class GraphicsNamedPipeClientWrapper
+    internal partial class GraphicsNamedPipeClientWrapper
     {
         /// <summary>
         /// NAMED_PIPE_TIMEOUT
@@ -22,7 +22,8 @@ namespace TouchpointGpuInfo.System.IO.Pipe
         protected static readonly object _clientConnectionStatusLock = null;
 
         /// <summary>
-        /// connect a new client to the pipe
+        /// connect a new client to the pipe. Holds only clients whose pipe started; when it
+        /// becomes empty on a disconnect, the program exits.
         /// </summary>
         public static Dictionary<string, NamedPipeClient> ConnectClient { get; private set; }
 
@@ -35,6 +36,9 @@ namespace TouchpointGpuInfo.System.IO.Pipe
             // through _clientConnectionStatusLock.
             ConnectClient = new Dictionary<string, NamedPipeClient>();
             _clientConnectionStatusLock = new object();
+            // Runs on first use of any client type, so creating the thermal client here sets up
+            // its pipe before any other code touches the class.
+            InitPipeClientManual();
         }
 
         /// <summary>
