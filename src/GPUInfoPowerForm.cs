@@ -28,7 +28,6 @@ namespace TouchpointGpuInfo
         private GPUInfoPowerForm()
         {
             ShowInTaskbar = false;
-            FormBorderStyle = FormBorderStyle.None;
         }
 
         /// <summary>
