@@ -26,7 +26,6 @@ namespace TouchpointGpuInfo.Tests
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
-                RedirectStandardError = true,
             };
             start.EnvironmentVariables["TMPDIR"] = tempFolder;
             start.EnvironmentVariables["TOUCHPOINT_TEST_MODE"] = "1";
