@@ -87,11 +87,13 @@ namespace TouchpointGpuInfo.Tests
             Assert.Equal("[]", Request("GraphicsTemperature", "1002"));
         }
 
-        [Fact]
-        public void AnEmptyRequestGetsNoReplyAndTheChannelStillAnswers()
+        [Theory]
+        [InlineData("GraphicsSettings")]
+        [InlineData("GraphicsTemperature")]
+        public void AnEmptyRequestIsReleasedInTimeAndTheChannelStillAnswers(string channel)
         {
-            Assert.Null(Request("GraphicsSettings", ""));
-            Assert.Contains("Nvidia", Request("GraphicsSettings", "10DE"));
+            Assert.NotNull(Request(channel, " "));
+            Assert.Contains("Nvidia", Request(channel, "10DE"));
         }
     }
 }

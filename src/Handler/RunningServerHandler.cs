@@ -36,7 +36,7 @@ namespace TouchpointGpuInfo.Handler
             const string TOUCHPOINT_TESTER = "TouchpointAnalyticsClientServiceTester";
             List<string> namepipeList = new List<string>();
             //Get Service or Tester Name pipe server
-            if (namepipeList != null && namepipeList.Count > 0)
+            if (namepipeList != null && namepipeList.Count == 0)
             {
                 namepipeList.Add($"{TOUCHPOINT_TESTER}");
                 namepipeList.Add($"{TouchpointAnalyticsClientConstants.ServiceExeName.Replace(".exe", "")}");

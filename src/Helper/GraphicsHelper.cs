@@ -480,8 +480,7 @@ namespace TouchpointGpuInfo.Helper
 
                 try
                 {
-                    // Released even for an empty request, so the core is never left waiting; this
-                    // differs from the other two handlers.
+                    // Released even for an empty request, so the core is never left waiting.
                     graphicsCardWrite.Release();
                 }
                 catch (SemaphoreFullException ex)
@@ -527,24 +526,23 @@ namespace TouchpointGpuInfo.Helper
                     Log.Debug("Sending : " + jsondata);
 
                     gpuSettingsMemoryProvider.CreateOrOpenViewStreamWrite(jsondata, 128);
-
-                    try
-                    {
-                        graphicsSettingsWrite.Release();
-                    }
-                    catch (SemaphoreFullException ex)
-                    {
-                        Log.Info($"Core reset provider : {ex}");
-                    }
-                    catch (Exception ex)
-                    {
-                        Log.Info($"Exception Collecting data : {ex}");
-                    }
                 }
                 else
                 {
-                    // No Write release on an empty request, so the core side gets no reply for it.
                     Log.Info($"Empty request. No action taken");
+                }
+
+                try
+                {
+                    graphicsSettingsWrite.Release();
+                }
+                catch (SemaphoreFullException ex)
+                {
+                    Log.Info($"Core reset provider : {ex}");
+                }
+                catch (Exception ex)
+                {
+                    Log.Info($"Exception Collecting data : {ex}");
                 }
             }
         }
@@ -585,23 +583,23 @@ namespace TouchpointGpuInfo.Helper
                     Log.Debug("Sending : " + jsondata);
 
                     gpuTemperatureMemoryProvider.CreateOrOpenViewStreamWrite(jsondata, 256);
-
-                    try
-                    {
-                        graphicsTemperatureWrite.Release();
-                    }
-                    catch (SemaphoreFullException ex)
-                    {
-                        Log.Info($"Core reset provider : {ex}");
-                    }
-                    catch (Exception ex)
-                    {
-                        Log.Info($"Exception Collecting data : {ex}");
-                    }
                 }
                 else
                 {
                     Log.Info($"Empty request. No action taken");
+                }
+
+                try
+                {
+                    graphicsTemperatureWrite.Release();
+                }
+                catch (SemaphoreFullException ex)
+                {
+                    Log.Info($"Core reset provider : {ex}");
+                }
+                catch (Exception ex)
+                {
+                    Log.Info($"Exception Collecting data : {ex}");
                 }
             }
         }

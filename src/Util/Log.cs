@@ -110,6 +110,7 @@ namespace TouchpointGpuInfo.Util
         public static void RemoveFileListener()
         {
             Trace.Listeners.Remove("textWriterTraceListener");
+            fileListener?.Close();
         }
 
         // does tracing need to be done, do it here
