@@ -257,8 +257,7 @@ namespace TouchpointGpuInfo.System.IO.Pipe
         /// </summary>
         private readonly static AutoResetEvent _autoResetEvent = new AutoResetEvent(false);
         /// <summary>
-        /// Must stay equal to the key built in InitPipeClientManual and to the ID the provider
-        /// expects.
+        /// Must stay equal to the ID the provider expects.
         /// </summary>
         public override string ClientID => "10b8fdb8-f6ed-40dd-acb6-2bef02c17daf-" + "ThermalProvider";
         protected override string MonitorProviderName => nameof(ThermalMonitor);

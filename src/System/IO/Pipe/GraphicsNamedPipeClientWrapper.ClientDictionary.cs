@@ -1,11 +1,8 @@
-using IXVEVO.TouchpointAnalyticsClient.Commons.AnalyticsNamedPipesLib;
 namespace TouchpointGpuInfo.System.IO.Pipe
 {
-   
-   using global::TouchpointGpuInfo.System.IO.Pipe;
-   using global::System.Collections.Concurrent;
+    using global::System.Collections.Concurrent;
     using global::System.Collections.Generic;
-   using IXVEVO.TouchpointAnalyticsClient.Commons.TouchpointGraphicDataModel;
+    using IXVEVO.TouchpointAnalyticsClient.Commons.TouchpointGraphicDataModel;
 
     internal partial class GraphicsNamedPipeClientWrapper
     {
