@@ -47,9 +47,9 @@ namespace TouchpointGpuInfo.Helper
         private readonly IGraphicsManufactureFileInfo _graphicsFileInfoHelper;
 
         /// <summary>
-        /// Graphics helper
+        /// Graphics manufacturer helper
         /// </summary>
-        private readonly IGraphicsManufacturerHelper _graphicsHelper;
+        private readonly IGraphicsManufacturerHelper _graphicsManufacturerHelper;
 
         /// <summary>
         /// __ManufacturersInfoList__
@@ -109,9 +109,9 @@ namespace TouchpointGpuInfo.Helper
             // manufacturer helper, so saved info and working-status checks use the same object.
             var graphicsManufacturerHelper = new GraphicsManufacturerHelper();
             _graphicsFileInfoHelper = graphicsManufacturerHelper;
-            _graphicsHelper = graphicsManufacturerHelper;
+            _graphicsManufacturerHelper = graphicsManufacturerHelper;
             // Snapshot taken at construction; CreateGpuHardwareInstance reloads it on every call.
-            manufacturersList = _graphicsHelper?.GraphicManufacturers;
+            manufacturersList = _graphicsManufacturerHelper?.GraphicManufacturers;
             _currentManufacturersInfo = new List<GraphicManufacturerInfo>();
         }
 
@@ -162,7 +162,7 @@ namespace TouchpointGpuInfo.Helper
                 Monitor.Enter(_delegateLock);
                 // Reloaded on each call, so an entry that changed since the last call is picked
                 // up.
-                manufacturersList = _graphicsHelper?.GraphicManufacturers ?? new List<GraphicManufacturerInfo>();
+                manufacturersList = _graphicsManufacturerHelper?.GraphicManufacturers ?? new List<GraphicManufacturerInfo>();
                 if (!string.IsNullOrEmpty(args))
                 {
                     var hardwareIds = ConvertStringToList(args);
@@ -198,7 +198,7 @@ namespace TouchpointGpuInfo.Helper
                                                 DllPath = GraphicsDllHelper.NvmlPath,
                                                 ManufacturerStatusInfo = UpdateWorkingStatus(info)
                                             };
-                                            _graphicsHelper.AppendCurrentManufatureInfo(support, ref _currentManufacturersInfo);
+                                            _graphicsManufacturerHelper.AppendCurrentManufatureInfo(support, ref _currentManufacturersInfo);
                                         }
                                         else
                                         {
@@ -220,7 +220,7 @@ namespace TouchpointGpuInfo.Helper
                                                 ManufacturerStatusInfo = UpdateWorkingStatus(info)
                                             };
 
-                                            _graphicsHelper.AppendCurrentManufatureInfo(support, ref _currentManufacturersInfo);
+                                            _graphicsManufacturerHelper.AppendCurrentManufatureInfo(support, ref _currentManufacturersInfo);
                                         }
                                         else
                                         {
@@ -243,7 +243,7 @@ namespace TouchpointGpuInfo.Helper
                                                 ManufacturerStatusInfo = UpdateWorkingStatus(info)
                                             };
 
-                                            _graphicsHelper.AppendCurrentManufatureInfo(support, ref _currentManufacturersInfo);
+                                            _graphicsManufacturerHelper.AppendCurrentManufatureInfo(support, ref _currentManufacturersInfo);
                                         }
                                         else
                                         {
@@ -319,7 +319,7 @@ namespace TouchpointGpuInfo.Helper
         public GraphicsBaseModel[] CollectMonitorData<T>(string manufactureId, string providerName)
         {
             Log.Info($"Collect Monitor Data for [{typeof(T).Name}]");
-            GraphicsBaseModel[] graphicsCardModel = null;
+            GraphicsBaseModel[] graphicsModels = null;
 
             try
             {
@@ -328,7 +328,7 @@ namespace TouchpointGpuInfo.Helper
 
                 // Data is collected only when the manufacturer helper accepts this provider and
                 // manufacturer pair; otherwise the request is logged and skipped.
-                if (_graphicsHelper.CheckWorkingStatusResposibility(providerName, manufactureId))
+                if (_graphicsManufacturerHelper.CheckWorkingStatusResposibility(providerName, manufactureId))
                 {
                     // Creates the vendor instance lazily on the first request for that id; the
                     // returned status is only logged.
@@ -342,7 +342,7 @@ namespace TouchpointGpuInfo.Helper
                             if (state.amd != null)
                             {
                                 Log.Info($"Collecting AMD performance data.");
-                                graphicsCardModel = state.amd.CollectGraphicsData<T>();
+                                graphicsModels = state.amd.CollectGraphicsData<T>();
                                 Log.Info($"Finished collecting AMD performance data.");
                             }
                             break;
@@ -353,7 +353,7 @@ namespace TouchpointGpuInfo.Helper
                             if (state.nvidia != null)
                             {
                                 Log.Info($"Collecting Nvidia performance data.");
-                                graphicsCardModel = state.nvidia.CollectGraphicsData<T>();
+                                graphicsModels = state.nvidia.CollectGraphicsData<T>();
                                 Log.Info($"Finished collecting Nvidia performance data.");
                             }
                             break;
@@ -364,7 +364,7 @@ namespace TouchpointGpuInfo.Helper
                             if (state.intel != null)
                             {
                                 Log.Info($"Collecting Intel performance data.");
-                                graphicsCardModel = state.intel.CollectGraphicsData<T>();
+                                graphicsModels = state.intel.CollectGraphicsData<T>();
                                 Log.Info($"Finished collecting Intel performance data.");
                             }
                             break;
@@ -401,10 +401,9 @@ namespace TouchpointGpuInfo.Helper
             }
             catch (Exception ex)
             {
-                string errorMsg = "Error occurred while collecting data for GraphicsMonitor: " + ex.Message;
-                Log.Error(errorMsg);
+                Log.Error("Error occurred while collecting data for GraphicsMonitor: " + ex.Message);
             }
-            return graphicsCardModel ?? new GraphicsBaseModel[0];
+            return graphicsModels ?? new GraphicsBaseModel[0];
         }
 
         /// <summary>
@@ -473,8 +472,8 @@ namespace TouchpointGpuInfo.Helper
                         jsondata = string.Empty;
                     Log.Debug("Sending : " + jsondata);
 
-                    // The reply is written with the value 128 as the second argument; the
-                    // temperature handler passes 256.
+                    // The reply is written at offset 128, after the request; the temperature
+                    // handler uses 256.
                     gpuCardMemoryProvider.CreateOrOpenViewStreamWrite(jsondata, 128);
                 }
 
