@@ -148,14 +148,14 @@ namespace TouchpointGpuInfo.System.IO.Pipe
                             // A null result is replaced by an empty array, so the provider always
                             // receives a JSON array.
                             GraphicsBaseModel[] ret = Helper.CollectMonitorData<T>(ArgumentParser.Arguments, MonitorProviderName) ?? new GraphicsBaseModel[] { };
-                            var sta= SendMessage(JsonConverter.SerializeObject(ret));
-                            if (sta)
+                            var sendStatus = SendMessage(JsonConverter.SerializeObject(ret));
+                            if (sendStatus)
                             {
-                                Log.Info($"SendMessage status : '{sta}' for requested message : '{pMessage}'");
+                                Log.Info($"SendMessage status : '{sendStatus}' for requested message : '{pMessage}'");
                             }
                             else
                             {
-                                Log.Warn($"SendMessage status : '{sta}' for requested message : '{pMessage}'");
+                                Log.Warn($"SendMessage status : '{sendStatus}' for requested message : '{pMessage}'");
                             }
                         }
                         break;
@@ -167,8 +167,8 @@ namespace TouchpointGpuInfo.System.IO.Pipe
                         break;
                     case MethodNameEnum.LoadHW:
                         Log.Info("Creating Delegate for '" + ArgumentParser.Arguments + "'");
-                        bool Createstatus = Helper.CreateGpuHardwareInstance(ArgumentParser.Arguments);
-                        SendMessage(Convert.ToString(Createstatus));
+                        bool createStatus = Helper.CreateGpuHardwareInstance(ArgumentParser.Arguments);
+                        SendMessage(Convert.ToString(createStatus));
                         Log.Info("Delegate Created successfully");
                         break;
                     case MethodNameEnum.Ping:
