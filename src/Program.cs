@@ -134,7 +134,7 @@ namespace TouchpointGpuInfo
 
                 //We need to run the graphics work off the main thread, but doing .ContinueWith(...) increases stack frame.
                 //this will cause UI to crash since it wasnt initialized on the main thread to begin with.
-                var task = Task.Run(() =>
+                Task.Run(() =>
                 {
                     // Application.Run on a pool thread gives the hidden form its own message loop,
                     // separate from the main thread's loop.
