@@ -28,18 +28,18 @@ namespace TouchpointGpuInfo.Handler
             _runningServerPingTimer = new Timer();
             _graphicsMonitorHandler = graphicsMonitorHandler;
             _deviceIds = deviceIds;
-            _runningNamePipeServer = GetRunnungNamePipeServer();
+            _runningNamePipeServer = GetRunningNamePipeServer();
         }
 
-        private string[] GetRunnungNamePipeServer()
+        private string[] GetRunningNamePipeServer()
         {
             const string TOUCHPOINT_TESTER = "TouchpointAnalyticsClientServiceTester";
             List<string> namepipeList = new List<string>();
             //Get Service or Tester Name pipe server
             if (namepipeList != null && namepipeList.Count == 0)
             {
-                namepipeList.Add($"{TOUCHPOINT_TESTER}");
-                namepipeList.Add($"{TouchpointAnalyticsClientConstants.ServiceExeName.Replace(".exe", "")}");
+                namepipeList.Add(TOUCHPOINT_TESTER);
+                namepipeList.Add(TouchpointAnalyticsClientConstants.ServiceExeName.Replace(".exe", ""));
                 return namepipeList.ToArray();
             }
             else
