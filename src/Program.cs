@@ -181,14 +181,14 @@ namespace TouchpointGpuInfo
                 {
                     using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(@"TouchpointGpuInfo.Resources.log4net_debug.xml"))
                     {
-                        IXVEVO.TouchpointAnalyticsClient.Commons.LogWrapper.XmlConfigurator.Configure(stream);
+                        XmlConfigurator.Configure(stream);
                     }
                 }
                 else
                 {
                     using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(@"TouchpointGpuInfo.Resources.log4net_release.xml"))
                     {
-                        IXVEVO.TouchpointAnalyticsClient.Commons.LogWrapper.XmlConfigurator.Configure(stream);
+                        XmlConfigurator.Configure(stream);
                     }
                 }
             }
